@@ -1,0 +1,25 @@
+#!/usr/bin/env bash
+# Builds DradaRel, starts what its jobs call on localhost, runs the tests, and stops what it
+# started.
+#   ./run.sh test                 all tests
+set -euo pipefail
+cd "$(dirname "$0")"
+mode=${1:-test}
+shift || true
+pids=()
+trap 'kill "${pids[@]}" 2>/dev/null || true' EXIT
+
+if [ -z "${DISPLAY:-}" ]; then
+    export DISPLAY=:97
+    Xvfb "$DISPLAY" -nolisten tcp >/dev/null 2>&1 &
+    pids+=($!)
+fi
+
+dotnet build tests -v q -nologo
+
+status=0
+mono "${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" \
+    tests/bin/Debug/net48/DradaRel.Tests.dll -parallel none | tee tests/bin/xunit.log || status=$?
+sed -n 's/.*Total: \([0-9]*\), Errors: \([0-9]*\), Failed: \([0-9]*\), Skipped: \([0-9]*\).*/\1 \2 \3 \4/p' tests/bin/xunit.log |
+    { read -r total errors failed skipped; echo "xunit: $((total - errors - failed - skipped)) passed, $((errors + failed)) failed, $skipped skipped"; }
+exit $status
