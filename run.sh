@@ -1,7 +1,8 @@
 #!/usr/bin/env bash
-# Builds DradaRel, starts what its jobs call on localhost, runs the tests, and stops what it
-# started.
+# Builds DradaRel, starts what its jobs call on localhost (the report-server stand-in on port
+# 8085), runs the tests or the example, and stops what it started.
 #   ./run.sh test                 all tests
+#   ./run.sh example ARGS...      examples/Example with ARGS (see README.md)
 set -euo pipefail
 cd "$(dirname "$0")"
 mode=${1:-test}
@@ -15,7 +16,19 @@ if [ -z "${DISPLAY:-}" ]; then
     pids+=($!)
 fi
 
-dotnet build tests -v q -nologo
+dotnet build stubs/ReportServer -v q -nologo
+if [ "$mode" = example ]; then dotnet build examples/Example -v q -nologo; else dotnet build tests -v q -nologo; fi
+
+mono stubs/ReportServer/bin/Debug/net48/ReportServer.exe 8085 stubs/ReportServer/Reports &
+pids+=($!)
+for port in 8085; do
+    for _ in $(seq 60); do (exec 3<>"/dev/tcp/127.0.0.1/$port") 2>/dev/null && break; sleep 0.5; done
+done
+
+if [ "$mode" = example ]; then
+    mono examples/Example/bin/Debug/net48/Example.exe "$@"
+    exit
+fi
 
 status=0
 mono "${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" \

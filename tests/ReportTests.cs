@@ -1,0 +1,36 @@
+using System;
+using System.IO;
+using Xunit;
+
+namespace DradaRel.Tests
+{
+    public class ReportTests
+    {
+        readonly string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".pdf");
+
+        [Fact]
+        public void CreatePayslipPDFRendersThePayslip()
+        {
+            Assert.Equal(0, Dialogs.Dismissed(() => new DradaRel.EpaystubSSRS().CreatePayslipPDF("2026", "B7", "E1001", "Sales", file, "/Payroll/Payslip"
+                , "localhost:8085", "", false, "", "", "", "", "", "")));
+            string pdf = File.ReadAllText(file);
+            Assert.StartsWith("%PDF", pdf);
+            Assert.Contains("(Year: 2026) ' (Batch: B7) ' (Employee: E1001) ' (Department: Sales)", pdf);
+        }
+
+        [Fact]
+        public void CreateT4PDFRendersTheT4Slip()
+        {
+            Assert.Equal(0, Dialogs.Dismissed(() => new DradaRel.EpaystubSSRS().CreateT4PDF("Drada Ltd", "2025", "E1001", file, "/Payroll/T4"
+                , "localhost:8085", "", false, "", "", "", "", "", "")));
+            Assert.Contains("(PEmployer: Drada Ltd) ' (PTaxableYear: 2025) ' (PEmployee: E1001)", File.ReadAllText(file));
+        }
+
+        [Fact]
+        public void UnreachableReportServerFails()
+        {
+            Assert.Equal(1, Dialogs.Dismissed(() => new DradaRel.EpaystubSSRS().CreatePayslipPDF("2026", "B7", "E1001", "Sales", file, "/Payroll/Payslip"
+                , "localhost:1", "", false, "", "", "", "", "", "")));
+        }
+    }
+}
