@@ -1,6 +1,7 @@
 #!/usr/bin/env bash
 # Builds DradaRel, starts what its jobs call on localhost (the report-server stand-in on port
-# 8085), runs the tests or the example, and stops what it started.
+# 8085, smtp4dev on 587 with its API on 5080), runs the tests or the example, and stops what it
+# started.
 #   ./run.sh test                 all tests
 #   ./run.sh example ARGS...      examples/Example with ARGS (see README.md)
 set -euo pipefail
@@ -21,7 +22,11 @@ if [ "$mode" = example ]; then dotnet build examples/Example -v q -nologo; else 
 
 mono stubs/ReportServer/bin/Debug/net48/ReportServer.exe 8085 stubs/ReportServer/Reports &
 pids+=($!)
-for port in 8085; do
+OPENSSL_CONF="$PWD/.ci/smtp4dev-openssl.cnf" .tools/smtp4dev/smtp4dev --smtpport=587 --tlsmode=StartTls --db= \
+    --tlscertificate="$PWD/.tools/localhost.pem" --tlscertificateprivatekey="$PWD/.tools/localhost.key" \
+    --urls=http://127.0.0.1:5080 --imapport=0 --pop3port=0 --smtpallowanycredentials- --user=payroll@localhost=secret >/dev/null &
+pids+=($!)
+for port in 8085 587 5080; do
     for _ in $(seq 60); do (exec 3<>"/dev/tcp/127.0.0.1/$port") 2>/dev/null && break; sleep 0.5; done
 done
 

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace DradaRel.Tests
@@ -9,10 +10,12 @@ namespace DradaRel.Tests
         readonly string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".pdf");
 
         [Fact]
-        public void CreatePayslipPDFRendersThePayslip()
+        public void CreatePayslipPDFRendersAndEmailsThePayslip()
         {
+            string subject = Guid.NewGuid().ToString();
             Assert.Equal(0, Dialogs.Dismissed(() => new DradaRel.EpaystubSSRS().CreatePayslipPDF("2026", "B7", "E1001", "Sales", file, "/Payroll/Payslip"
-                , "localhost:8085", "", false, "", "", "", "", "", "")));
+                , "localhost:8085", "", true, "localhost", EmailTests.From, "secret", "employee@localhost", subject, "Attached.")));
+            Assert.Equal(1, EmailTests.Received(subject).Single()["attachmentCount"]);
             string pdf = File.ReadAllText(file);
             Assert.StartsWith("%PDF", pdf);
             Assert.Contains("(Year: 2026) ' (Batch: B7) ' (Employee: E1001) ' (Department: Sales)", pdf);
