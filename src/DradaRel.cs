@@ -51,8 +51,8 @@ namespace DradaRel
             /// <summary>
             /// Renders the pay slip, writes it to fileName, optionally protects it and emails it.
             /// Returns 0 on success, 1 for a render, write or protection failure, and 2 for a mail
-            /// failure. A later step's code replaces an earlier one, so a failed write followed by
-            /// a good email still returns 0.
+            /// failure. A step runs only while the steps before it succeeded, so the code returned
+            /// is that of the first step that failed.
             /// </summary>
             public int CreatePayslipPDF(string year, string batch, string employee,string Department, string fileName, string reportPath
                                       , string ReportServerName, string password, bool EmailFlag, string smtpServer, string FromEmailID,string FromEmailPassword  
@@ -92,14 +92,14 @@ namespace DradaRel
 
                     // A null password is not equal to string.Empty, so null still reaches
                     // PasswordProtect.
-                    if (password != string.Empty)
+                    if (ReturnValue == 0 && password != string.Empty)
                     {
                         // Protection changes the file in place. It must run before EmailPDF so
                         // that the protected copy is the one attached.
                         ReturnValue = PasswordProtect(FullFilePath, password);
                     }
 
-                    if (EmailFlag)
+                    if (ReturnValue == 0 && EmailFlag)
                     {
                         ReturnValue = EmailPDF(smtpServer, FromEmailID, FromEmailPassword, FullFilePath, ToMailID, Subject, body);
                     }
@@ -152,12 +152,12 @@ namespace DradaRel
                     FileContent = RenderReport(RES, format, mimeType, reportPath, parameters);
                     ReturnValue = WriteFile(FileContent, FullFilePath);
 
-                    if (password != string.Empty)
+                    if (ReturnValue == 0 && password != string.Empty)
                     {
                         ReturnValue = PasswordProtect(FullFilePath, password);
                     }
 
-                    if (EmailFlag)
+                    if (ReturnValue == 0 && EmailFlag)
                     {
                         ReturnValue = EmailPDF(smtpServer, FromEmailID, FromEmailPassword, FullFilePath, ToMailID, Subject, body);
                     }

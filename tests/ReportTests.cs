@@ -30,10 +30,21 @@ namespace DradaRel.Tests
         }
 
         [Fact]
-        public void UnreachableReportServerFails()
+        public void UnreachableReportServerFailsAndSendsNothing()
         {
+            string subject = Guid.NewGuid().ToString();
             Assert.Equal(1, Dialogs.Dismissed(() => new DradaRel.EpaystubSSRS().CreatePayslipPDF("2026", "B7", "E1001", "Sales", file, "/Payroll/Payslip"
-                , "localhost:1", "", false, "", "", "", "", "", "")));
+                , "localhost:1", "", true, "localhost", EmailTests.From, "secret", "employee@localhost", subject, "Attached.")));
+            Assert.Empty(EmailTests.Received(subject));
+        }
+
+        [Fact]
+        public void FailedProtectionSendsNothing()
+        {
+            string subject = Guid.NewGuid().ToString();
+            Assert.Equal(1, Dialogs.Dismissed(() => new DradaRel.EpaystubSSRS().CreateT4PDF("Drada Ltd", "2025", "E1001", file, "/Payroll/T4"
+                , "localhost:8085", "s3cret", true, "localhost", EmailTests.From, "secret", "employee@localhost", subject, "Attached.")));
+            Assert.Empty(EmailTests.Received(subject));
         }
     }
 }
