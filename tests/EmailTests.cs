@@ -8,11 +8,16 @@ using Xunit;
 
 namespace DradaRel.Tests
 {
-    public class EmailTests
+    public class EmailTests : IDisposable
     {
         public const string From = "payroll@localhost";
         readonly string file = Path.GetTempFileName();
         readonly string subject = Guid.NewGuid().ToString();
+
+        public void Dispose()
+        {
+            File.Delete(file);
+        }
 
         /// <summary>
         /// The messages smtp4dev holds with this subject.

@@ -5,14 +5,19 @@ using Xunit;
 
 namespace DradaRel.Tests
 {
-    public class ReportTests
+    public class ReportTests : IDisposable
     {
         readonly string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".pdf");
+        readonly string subject = Guid.NewGuid().ToString();
+
+        public void Dispose()
+        {
+            File.Delete(file);
+        }
 
         [Fact]
         public void CreatePayslipPDFRendersAndEmailsThePayslip()
         {
-            string subject = Guid.NewGuid().ToString();
             Assert.Equal(0, Dialogs.Dismissed(() => new DradaRel.EpaystubSSRS().CreatePayslipPDF("2026", "B7", "E1001", "Sales", file, "/Payroll/Payslip"
                 , "localhost:8085", "", true, "localhost", EmailTests.From, "secret", "employee@localhost", subject, "Attached.")));
             Assert.Equal(1, EmailTests.Received(subject).Single()["attachmentCount"]);
@@ -32,7 +37,6 @@ namespace DradaRel.Tests
         [Fact]
         public void UnreachableReportServerFailsAndSendsNothing()
         {
-            string subject = Guid.NewGuid().ToString();
             Assert.Equal(1, Dialogs.Dismissed(() => new DradaRel.EpaystubSSRS().CreatePayslipPDF("2026", "B7", "E1001", "Sales", file, "/Payroll/Payslip"
                 , "localhost:1", "", true, "localhost", EmailTests.From, "secret", "employee@localhost", subject, "Attached.")));
             Assert.Empty(EmailTests.Received(subject));
@@ -41,7 +45,6 @@ namespace DradaRel.Tests
         [Fact]
         public void FailedProtectionSendsNothing()
         {
-            string subject = Guid.NewGuid().ToString();
             Assert.Equal(1, Dialogs.Dismissed(() => new DradaRel.EpaystubSSRS().CreateT4PDF("Drada Ltd", "2025", "E1001", file, "/Payroll/T4"
                 , "localhost:8085", "s3cret", true, "localhost", EmailTests.From, "secret", "employee@localhost", subject, "Attached.")));
             Assert.Empty(EmailTests.Received(subject));

@@ -24,10 +24,11 @@ namespace PDFSecurity.PDFSecurity
                 throw new InvalidOperationException("PDFSecurity is not licensed.");
             }
 
-            PdfDocument document = PdfReader.Open(fileName, PdfDocumentOpenMode.Modify);
-            document.SecuritySettings.UserPassword = password;
-            document.Save(fileName);
-            document.Dispose();
+            using (PdfDocument document = PdfReader.Open(fileName, PdfDocumentOpenMode.Modify))
+            {
+                document.SecuritySettings.UserPassword = password;
+                document.Save(fileName);
+            }
         }
     }
 }
