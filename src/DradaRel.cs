@@ -265,6 +265,7 @@ namespace DradaRel
                 catch (Exception ex)
                 {
                     MessageBox.Show("Error while redering ssrs report. Exception Details:" + ex.Message);
+                    throw;
                 }
                 finally
                 {
@@ -287,11 +288,11 @@ namespace DradaRel
                     // older, longer file from remaining. Delete does nothing when the file is
                     // absent.
                     File.Delete(FileName);
-                    FileStream fs = File.OpenWrite(FileName);
-                    // A null input throws here and is reported as a write failure.
-                    fs.Write(input, 0, input.Length);
-                    fs.Close();
-                    fs.Dispose();
+                    using (FileStream fs = File.OpenWrite(FileName))
+                    {
+                        // A null input throws here and is reported as a write failure.
+                        fs.Write(input, 0, input.Length);
+                    }
                     return 0;
                 }
                 catch (Exception ex)

@@ -37,8 +37,10 @@ namespace DradaRel.Tests
         [Fact]
         public void UnreachableReportServerFailsAndSendsNothing()
         {
+            File.WriteAllText(file, "%PDF earlier slip");
             Assert.Equal(1, Dialogs.Dismissed(() => new DradaRel.EpaystubSSRS().CreatePayslipPDF("2026", "B7", "E1001", "Sales", file, "/Payroll/Payslip"
                 , "localhost:1", "", true, "localhost", EmailTests.From, "secret", "employee@localhost", subject, "Attached.")));
+            Assert.Equal("%PDF earlier slip", File.ReadAllText(file));
             Assert.Empty(EmailTests.Received(subject));
         }
 
