@@ -308,13 +308,13 @@ namespace DradaRel
 
             public int PasswordProtect(string FileName, string password)
             {
-                PDFSecurity.PDFSecurity.Secure objPDfSec = new PDFSecurity.PDFSecurity.Secure();
+                PDFSecurity.PDFSecurity.Secure objPDFSec = new PDFSecurity.PDFSecurity.Secure();
 
                 try
                 {
                     // PdfSecLicKey is passed with every call. The password is applied as the user
                     // (open) password on the existing file.
-                    objPDfSec.addPasswordU(FileName, password, PdfSecLicKey);
+                    objPDFSec.addPasswordU(FileName, password, PdfSecLicKey);
                     return 0;
                 }
                 catch (Exception ex)
@@ -324,7 +324,7 @@ namespace DradaRel
                 }
                 finally
                 {
-                    objPDfSec = null;
+                    objPDFSec = null;
                     GC.Collect();
                 }
             }
